@@ -36,6 +36,7 @@ namespace KNmSuperBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors,
                                        out int ErrorCount, ref object OwnerData)
         {
+            DateTime inicio = DateTime.UtcNow;
             try
             {
                 object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -63,6 +64,11 @@ namespace KNmSuperBD
             }
             catch (System.TimeoutException ex)
             {
+                //vencido el plazo, el servidor pudo haber aplicado el delta: no se envia de nuevo
+                if (DateTime.UtcNow - inicio >= ((System.ServiceModel.IContextChannel)com).OperationTimeout)
+                {
+                    throw new COMException(ex.GetType().FullName + this.Message);
+                }
                 this.InicializaServer();
                 object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aux == null)
@@ -298,13 +304,13 @@ namespace KNmSuperBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -497,6 +503,7 @@ namespace KNmSuperBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
+            DateTime inicio = DateTime.UtcNow;
             try
             {
                 object[] arr = (object[])pDataIN;
@@ -522,6 +529,11 @@ namespace KNmSuperBD
 
             catch (System.TimeoutException ex)
             {
+                //vencido el plazo, el servidor pudo haber ejecutado la sentencia: no se ejecuta de nuevo
+                if (DateTime.UtcNow - inicio >= ((System.ServiceModel.IContextChannel)com).OperationTimeout)
+                {
+                    throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                }
                 this.InicializaServer();
                 object[] arr = (object[])pDataIN;
                 object[] pDataOUTN;

@@ -190,13 +190,13 @@ namespace KNmSuperBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_sin_servidor_devuelve_0_y_el_error_de_conexion()
+        public void ProgramLogin_sin_servidor_devuelve_1_y_el_error_de_conexion()
         {
             Login("ana");
             Reiniciar();
             object dataOut;
             string txtError;
-            Assert.Equal(0, Login("ana", out dataOut, out txtError));
+            Assert.Equal(1, Login("ana", out dataOut, out txtError));
             Assert.NotEmpty(txtError);
         }
 
