@@ -6,7 +6,7 @@ namespace KNmSuperBD
     [ComVisible(true), Guid("F6EC26B0-1282-4789-882F-DF5F07D21F20")]
     public interface IKNmSuper
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
 
         int ProgramLogin([MarshalAs(UnmanagedType.Struct)] object p_data_in, [MarshalAs(UnmanagedType.Struct)] out object p_data_out, [MarshalAs(UnmanagedType.BStr)] out string p_txtError);
         int Generic([MarshalAs(UnmanagedType.Struct)] object pDataIN, [MarshalAs(UnmanagedType.Struct)] out object pDataOUT); //object[]
