@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using KactusDiscovery;
 using KNmSuperBD.ServiceReference;
-using KNmSuperBD;
 
 namespace KNmSuperBD
 {
@@ -364,8 +363,7 @@ namespace KNmSuperBD
             
             try
             {
-                DateTime dtResult = com.BuscarFechaServidor();
-                return dtResult;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -450,8 +448,7 @@ namespace KNmSuperBD
             {
                 object[] arr = (object[])pDataIN;
 
-                int intStatus = com.GenerarRMT(arr);
-                return intStatus;
+                return com.GenerarRMT(arr);
             }
             catch (System.ServiceModel.FaultException ex)
             {
